@@ -1,0 +1,7 @@
+namespace IBully.Classes
+{
+    public class AnimationHandler
+    {
+        public enum AnimationType { Standing, Walking, Punch, Insult, Threaten, Laughing, Angry }
+    }
+}

@@ -1,0 +1,11 @@
+namespace IBully.Classes
+{
+    static class Program
+    {
+        static void Main()
+        {
+            using (Game1 game = new Game1())
+                game.Run();
+        }
+    }
+}
