@@ -54,6 +54,8 @@ namespace IBully.Classes
                 CharAnimation = AnimationHandler.AnimationType.Threaten;
             else if ((moveRight || moveLeft || moveUp || moveDown)
                 && CharAnimation != AnimationHandler.AnimationType.Punch
+                && CharAnimation != AnimationHandler.AnimationType.Insult
+                && CharAnimation != AnimationHandler.AnimationType.Threaten
                 && CharAnimation != AnimationHandler.AnimationType.Laughing
                 && CharAnimation != AnimationHandler.AnimationType.Angry)
             {

@@ -29,8 +29,11 @@ namespace IBully.Tests
             Assert.True(player.FacingLeft);
         }
 
-        [Fact]
-        public void PunchWinsOverWalkingAndBlocksItUntilItsAnimationHasRun()
+        [Theory]
+        [InlineData(true, false, false, AnimationHandler.AnimationType.Punch)]
+        [InlineData(false, true, false, AnimationHandler.AnimationType.Insult)]
+        [InlineData(false, false, true, AnimationHandler.AnimationType.Threaten)]
+        public void ActionWinsOverWalkingAndBlocksItUntilItsAnimationHasRun(bool punch, bool insult, bool threaten, AnimationHandler.AnimationType action)
         {
             using (TestGame game = TestGame.Start())
             {
@@ -39,14 +42,14 @@ namespace IBully.Tests
                 GameTime frameStep = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(200));
                 Character player = new Character(50, texture, new Vector2(100, 300), false, true, false, 0, 0);
 
-                player.Move(Height, Width, true, false, false, false, true, false, false);
-                Assert.Equal(AnimationHandler.AnimationType.Punch, player.CharAnimation);
+                player.Move(Height, Width, true, false, false, false, punch, insult, threaten);
+                Assert.Equal(action, player.CharAnimation);
                 Assert.True(player.StartOfAnim());
                 batch.Begin();
                 player.Draw(batch, frameStep, texture, 0);
                 Assert.False(player.StartOfAnim());
                 player.Move(Height, Width, true, false, false, false, false, false, false);
-                Assert.Equal(AnimationHandler.AnimationType.Punch, player.CharAnimation);
+                Assert.Equal(action, player.CharAnimation);
                 Assert.Equal(100, player.Position.X);
                 player.Draw(batch, frameStep, texture, 0);
                 player.Draw(batch, frameStep, texture, 0);
