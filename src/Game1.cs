@@ -316,7 +316,7 @@ namespace IBully.Classes
                         MediaPlayer.Stop();
                         SoundEffectInstance endSoundInstance = sounds["endsound"].CreateInstance();
                         endSoundInstance.IsLooped = true;
-                        sounds["endsound"].Play(1f, 0f, 0f);
+                        endSoundInstance.Play();
                     }
                     gameOver = true;
                 }
