@@ -334,9 +334,8 @@ namespace IBully.Classes
                 // not necessarily the nearest.
                 Character closestTeacher = null;
                 // all the characters
-                foreach (Character ch in teachers)
+                foreach (Character c in teachers)
                 {
-                    Character c = ch;
                     // Proximity flags are cleared and recomputed every frame, so they only reflect
                     // the current positions.
                     c.CloseToPlayer = false;
@@ -353,9 +352,8 @@ namespace IBully.Classes
                 }
                 // Normal kids are tested before the victim loop because a successful attack counts
                 // the kids flagged here as the audience.
-                foreach (Character ch in normalKids)
+                foreach (Character c in normalKids)
                 {
-                    Character c = ch;
                     c.CloseToPlayer = false;
                     if (player.Position.X < c.Position.X + 150 &&
                         player.Position.X > c.Position.X - 150 &&
@@ -365,9 +363,8 @@ namespace IBully.Classes
                         c.CloseToPlayer = true;
                     }
                 }
-                foreach (Character ch in victims)
+                foreach (Character c in victims)
                 {
-                    Character c = ch;
                     c.CloseToPlayer = false;
                     // Victims already at zero self-esteem are ignored for good and can no longer
                     // be targeted.
@@ -413,9 +410,8 @@ namespace IBully.Classes
                                     int n = 0;
                                     bool question = false;
                                     List<Character> n_given = new List<Character>();
-                                    foreach (Character chr in normalKids)
+                                    foreach (Character chara in normalKids)
                                     {
-                                        Character chara = chr;
                                         if (chara.CloseToPlayer)
                                         {
                                             n++;
@@ -474,9 +470,8 @@ namespace IBully.Classes
                                     }
                                     // Only kids who were in range at the time of a counting hit
                                     // laugh, and they turn toward the player.
-                                    foreach (Character chr in n_given)
+                                    foreach (Character chara in n_given)
                                     {
-                                        Character chara = chr;
                                         chara.CharAnimation = AnimationHandler.AnimationType.Laughing;
                                         chara.ResetAnim();
                                         chara.FacingLeft = (chara.Position.X > player.Position.X);
@@ -509,9 +504,8 @@ namespace IBully.Classes
 
                 // Normal kids are moved after the victim loop, so the proximity tested above used
                 // last frame's positions.
-                foreach (Character ch in normalKids)
+                foreach (Character c in normalKids)
                 {
-                    Character c = ch;
                     c.Move(Window.ClientBounds.Height, HALLWAY_WIDTH, false, true, false, false, false, false, false);
                 }
 
@@ -701,22 +695,19 @@ namespace IBully.Classes
                     if (c2.IsTeacher) b = 192;
                     return (c1.Position.Y + a).CompareTo((c2.Position.Y + b));
                 });
-                foreach (Character ch in victims)
+                foreach (Character c in victims)
                 {
-                    Character c = ch;
                     c.Draw(spriteBatch, gameTime, images["box"], cameraPos);
                 }
                 // Removing the others here keeps the victims list holding only victims, which the
                 // victim loop in Update relies on.
                 victims.Remove(player);
-                foreach (Character ch in teachers)
+                foreach (Character c in teachers)
                 {
-                    Character c = ch;
                     victims.Remove(c);
                 }
-                foreach (Character ch in normalKids)
+                foreach (Character c in normalKids)
                 {
-                    Character c = ch;
                     victims.Remove(c);
                 }
 
@@ -739,9 +730,8 @@ namespace IBully.Classes
                 List<SpeechBubble> bubbles = new List<SpeechBubble>();
                 // Bubble timers advance only in Draw, so each bubble is shown for about 500 ms of
                 // game time and then dropped.
-                foreach (SpeechBubble sB in speechBubbles)
+                foreach (SpeechBubble bubble in speechBubbles)
                 {
-                    SpeechBubble bubble = sB;
                     bubble.Timer += gameTime.ElapsedGameTime.Milliseconds;
                     if (bubble.Timer > 500)
                         bubbles.Add(bubble);
@@ -750,9 +740,8 @@ namespace IBully.Classes
                 }
                 // Expired bubbles are collected first and removed here, because the list cannot be
                 // changed while the foreach above walks it.
-                foreach (SpeechBubble sB in bubbles)
+                foreach (SpeechBubble bubble in bubbles)
                 {
-                    SpeechBubble bubble = sB;
                     speechBubbles.Remove(bubble);
                 }
 
