@@ -332,7 +332,7 @@ namespace IBully.Classes
 
                 // When several teachers are in range, this ends up as the last one in list order,
                 // not necessarily the nearest.
-                Character closestTeacher = null;
+                Character teacherInRange = null;
                 // all the characters
                 foreach (Character c in teachers)
                 {
@@ -346,7 +346,7 @@ namespace IBully.Classes
                         player.Position.Y < c.Position.Y + 150 &&
                         player.Position.Y > c.Position.Y - 150)
                     {
-                        closestTeacher = c;
+                        teacherInRange = c;
                         c.CloseToPlayer = true;
                     }
                 }
@@ -391,31 +391,31 @@ namespace IBully.Classes
                                 // Any teacher in range cancels the attack's effect and reverses
                                 // it. The victim gains 5 up to 25, the player loses 5 down to 0,
                                 // and the teacher turns angry toward the player.
-                                if (closestTeacher != null)
+                                if (teacherInRange != null)
                                 {
                                     c.SelfEsteem = Math.Min(25, c.SelfEsteem + 5);
                                     player.SelfEsteem = Math.Max(0, player.SelfEsteem - 5);
                                     speechBubbles.Add(new SpeechBubble(
-                                        closestTeacher,
+                                        teacherInRange,
                                         images["teachbubble"], 0));
-                                    closestTeacher.CharAnimation = AnimationHandler.AnimationType.Angry;
-                                    closestTeacher.ResetAnim();
-                                    closestTeacher.FacingLeft = (closestTeacher.Position.X > player.Position.X);
+                                    teacherInRange.CharAnimation = AnimationHandler.AnimationType.Angry;
+                                    teacherInRange.ResetAnim();
+                                    teacherInRange.FacingLeft = (teacherInRange.Position.X > player.Position.X);
                                     sounds["bad"].Play(0.5f, 0f, 0f);
                                 }
                                 else
                                 {
-                                    // n counts the watching normal kids, and n_given keeps them so
+                                    // n counts the watching normal kids, and watchers keeps them so
                                     // they can be made to laugh after the result is known.
                                     int n = 0;
                                     bool question = false;
-                                    List<Character> n_given = new List<Character>();
+                                    List<Character> watchers = new List<Character>();
                                     foreach (Character chara in normalKids)
                                     {
                                         if (chara.CloseToPlayer)
                                         {
                                             n++;
-                                            n_given.Add(chara);
+                                            watchers.Add(chara);
                                         }
                                     }
                                     // This is the effective attack for each type: type 1 is
@@ -453,7 +453,7 @@ namespace IBully.Classes
                                                 images[GetInsultBubbleName(3)], 0));
                                         // Emptying the list keeps watchers from laughing at a
                                         // backfired attack.
-                                        n_given.Clear();
+                                        watchers.Clear();
                                     }
                                     else
                                     {
@@ -470,7 +470,7 @@ namespace IBully.Classes
                                     }
                                     // Only kids who were in range at the time of a counting hit
                                     // laugh, and they turn toward the player.
-                                    foreach (Character chara in n_given)
+                                    foreach (Character chara in watchers)
                                     {
                                         chara.CharAnimation = AnimationHandler.AnimationType.Laughing;
                                         chara.ResetAnim();
@@ -746,10 +746,10 @@ namespace IBully.Classes
                 }
 
                 // draw timer
-                string remainingTime = (59 - (int)elapsedSec % 60).ToString().Length == 1 ? "0" : "";
+                string leadingZero = (59 - (int)elapsedSec % 60).ToString().Length == 1 ? "0" : "";
                 // This counts down from 4:59. For example, 75 s elapsed (elapsedMin 1.25) shows 5
                 // - 1 - 1 = 3 minutes and 59 - 15 = 44 seconds, which is "3:44".
-                string outputStr = (TIMER - 1 - (int)elapsedMin) + ":" + remainingTime + (59 - (int)elapsedSec % 60);
+                string outputStr = (TIMER - 1 - (int)elapsedMin) + ":" + leadingZero + (59 - (int)elapsedSec % 60);
                 spriteBatch.DrawString(timerFont, outputStr, new Vector2(Window.ClientBounds.Width / 2 - timerFont.MeasureString(outputStr).X / 2, 10), Color.Black);
                 spriteBatch.DrawString(timerFont, outputStr, new Vector2(Window.ClientBounds.Width / 2 - timerFont.MeasureString(outputStr).X / 2 + 2, 12), Color.White);
                 spriteBatch.Draw(images["controls"], new Vector2(Window.ClientBounds.Width - 220, 5), Color.White);
