@@ -37,7 +37,7 @@ namespace IBully.Classes
         VictimType = victimType;
     }
 
-    public void Move(int windowH, int windowW, bool moveRight, bool moveLeft, bool moveUp, bool moveDown, bool punch, bool insult, bool threaten)
+    public void Move(int windowH, int hallwayW, bool moveRight, bool moveLeft, bool moveUp, bool moveDown, bool punch, bool insult, bool threaten)
     {//for when any player inputs wsad
         AnimationHandler.AnimationType previousAnimation = CharAnimation;
 
@@ -85,9 +85,9 @@ namespace IBully.Classes
                     }
                 }
 
-                // Each call moves one pixel; 128 keeps the sprite width inside the window, and 220
+                // Each call moves one pixel; 128 keeps the sprite inside the hallway and window, and 220
                 // is the top limit of the walkable area.
-                if (moveRight && Position.X < windowW - 128)
+                if (moveRight && Position.X < hallwayW - 128)
                 {
                     Position += new Vector2(1, 0);
                     FacingLeft = false;
